@@ -1,0 +1,8 @@
+namespace Belnelia.ZALDETIA.FastIterator
+{
+	/// <summary>
+	/// Handles the notification of a solve.
+	/// </summary>
+  public delegate void SolveEventHandler(object obj, SolveEventArgs args,
+    FIMessageChain messages);
+}
