@@ -458,7 +458,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 			{
 				FICollectionBase temp = new FICollectionBase();
 				FICollectionIteratorBase iter = new FICollectionIteratorBase(temp);
-				iter.InsertCollection( this, eInsertLocation.BEFORE_OR_CHILD );
+				iter.InsertCollection( this, eInsertLocation.BEFORE );
 				return temp;
 			}
 		}
@@ -613,12 +613,12 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 			FIIterator child = source.Clone;
 			if ( child.MoveToFirstChild() )
 			{
-				iter.InsertElement( child, eInsertLocation.BEFORE_OR_CHILD );
+				iter.InsertElement( child, eInsertLocation.BEFORE );
 				iter.Next();
 				iter.Next();
 				while ( child.MoveToNextSibling() )
 				{
-					iter.InsertElement( child, eInsertLocation.BEFORE_OR_CHILD );
+					iter.InsertElement( child, eInsertLocation.BEFORE );
 					iter.Next();
 					iter.Next();
 				}
@@ -876,7 +876,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 			{
 				FIIterator pos = collBuilder.Insert( pathEnum.Current );
 				if ( pos != null )
-					iter.InsertElement( pos, eInsertLocation.BEFORE_OR_CHILD );
+					iter.InsertElement( pos, eInsertLocation.BEFORE );
 			}
 
 			return c;

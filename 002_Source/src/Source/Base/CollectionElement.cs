@@ -148,15 +148,15 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 if (parentEntry.HasChildren())
                 {
                     int matchCount = 0;
-                    EntryCursor cursor = parentEntry.GetContext().CreateCursor(InclIds.InclNone);
-                    if (cursor.SeekByKey(SeekOrigin.Start, key))
+                    EntryCursor cursor = parentEntry.GetContext().CreateCursor(InclIds.NOIDS);
+                    if (cursor.SeekByKey(SeekOrigin.SeekBegin, key))
                     {
                         entry = cursor.GetEntry();
                         while (!IdsMatch(matchCount++))
                         {
                             entry = Entry.Empty();
-                            cursor.Seek(SeekOrigin.Current, 1);
-                            if (!cursor.SeekByKey(SeekOrigin.Current, key))
+                            cursor.Seek(SeekOrigin.SeekCurrent, 1);
+                            if (!cursor.SeekByKey(SeekOrigin.SeekCurrent, key))
                                 break;
                             entry = cursor.GetEntry();
                         }
@@ -266,20 +266,20 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             FIAttribute valueAttr = (FIAttribute)"value";
             ids.Clear();
             matchIndex = 0;
-            EntryCursor cursor = entry.GetContext().CreateCursor(InclIds.InclNone);
+            EntryCursor cursor = entry.GetContext().CreateCursor(InclIds.IDSONLY);
             if (cursor.AtEnd() && parent != null)
             {
                 Entry entryParent = parent.Entry;
-                EntryCursor parentCursor = entryParent.GetContext().CreateCursor(InclIds.InclAll);
-                if (parentCursor.SeekByKey(SeekOrigin.Start, key))
+                EntryCursor parentCursor = entryParent.GetContext().CreateCursor(InclIds.IDSALSO);
+                if (parentCursor.SeekByKey(SeekOrigin.SeekBegin, key))
                 {
                     Entry curChildEntry = parentCursor.GetEntry();
 
                     while (entry.CompareTo(curChildEntry) != 0)
                     {
                         this.matchIndex++;
-                        parentCursor.Seek(SeekOrigin.Current, 1);
-                        if (!parentCursor.SeekByKey(SeekOrigin.Current, key))
+                        parentCursor.Seek(SeekOrigin.SeekCurrent, 1);
+                        if (!parentCursor.SeekByKey(SeekOrigin.SeekCurrent, key))
                             break;
                         curChildEntry = parentCursor.GetEntry();
                     }
@@ -293,7 +293,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 ent.GetNamedAttribute((string)valueAttr, ref tmpValue);
                 f.Id = tmpValue;
                 ids.Add(f);
-                cursor.Seek(SeekOrigin.Current, 1);
+                cursor.Seek(SeekOrigin.SeekCurrent, 1);
             }
         }
 
@@ -301,7 +301,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
         {
             FIAttribute valueAttr = (FIAttribute)"value";
             FIAttribute tmpValue = new FIAttribute();
-            EntryCursor cursor = entry.GetContext().CreateCursor(InclIds.InclNone);
+            EntryCursor cursor = entry.GetContext().CreateCursor(InclIds.IDSONLY);
             if (cursor.AtEnd() && parent != null)
             {
                 if (matchCount != matchIndex)
@@ -318,7 +318,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 IDFrame f = ids[i];
                 if (f.Id.CompareTo(tmpValue) != 0)
                     return false;
-                cursor.Seek(SeekOrigin.Current, 1);
+                cursor.Seek(SeekOrigin.SeekCurrent, 1);
                 i++;
             }
             return true;

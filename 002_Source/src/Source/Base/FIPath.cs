@@ -299,7 +299,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             if (_countattr == null)
                 return -1;
 
-            if (_countattr.attrType == AttributeType.Int)
+            if (_countattr.attrType == AttributeType.Integer)
                 return _countattr.Int;
 
             if (_countattr.IsNull)

@@ -339,14 +339,14 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 {
                     return ids;
                 }
-                EntryCursor iter = context.CreateCursor(InclIds.ALLSIBLINGS);
-                if (iter.Seek(SeekOrigin.SEEK_SET, 0))
+                EntryCursor iter = context.CreateCursor(InclIds.IDSONLY);
+                if (iter.Seek(SeekOrigin.SeekBegin, 0))
                 {
                     FIAttribute aname = "value";
                     FIAttribute tmp = new FIAttribute();
                     entry = iter.GetEntry();
                     entry.GetNamedAttribute((string)aname, ref ids);
-                    while (iter.Seek(SeekOrigin.SEEK_CUR, 1))
+                    while (iter.Seek(SeekOrigin.SeekCurrent, 1))
                     {
                         ids.Append(", ");
                         entry = iter.GetEntry();
@@ -375,8 +375,8 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 return false;
             }
             Context context = entry.GetContext();
-            EntryCursor iter = context.CreateCursor(InclIds.EFFECTIVE);
-            if (iter.SeekByKey(SeekOrigin.SEEK_SET, name))
+            EntryCursor iter = context.CreateCursor(InclIds.NOIDS);
+            if (iter.SeekByKey(SeekOrigin.SeekBegin, name))
             {
                 Entry centry = iter.GetEntry();
                 stack.Add(new IteratorFrame(entry, iter,
@@ -505,7 +505,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             {
                 AttributeCursor iter = (AttributeCursor)attrs.CreateAttributeCursor((IASMNNodeContainer)this);
                 IASMNAttribute attribute;
-                if (iter.SeekByKey(SeekOrigin.SEEK_SET, "id"))
+                if (iter.SeekByKey(SeekOrigin.SeekBegin, "id"))
                 {
                     attribute = iter.Current;
                     av = attribute.StringVal;
@@ -514,7 +514,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                     xml.Append("\"");
                 }
 
-                bool more = iter.Seek(SeekOrigin.SEEK_SET, 0);
+                bool more = iter.Seek(SeekOrigin.SeekBegin, 0);
                 while (more)
                 {
                     iter.GetKey(ref an);
@@ -529,7 +529,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                         xml.Append((string)av);
                         xml.Append("\"");
                     }
-                    more = iter.Seek(SeekOrigin.SEEK_CUR, 1);
+                    more = iter.Seek(SeekOrigin.SeekCurrent, 1);
                 }
             }
         }
@@ -616,8 +616,8 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                     return false;
                 }
                 context = this.entry.GetContext();
-                cursor = context.CreateCursor(InclIds.EFFECTIVE);
-                if (cursor.SeekByEntry(SeekOrigin.SEEK_SET, (Entry)entry))
+                cursor = context.CreateCursor(InclIds.NOIDS);
+                if (cursor.SeekByEntry(SeekOrigin.SeekBegin, (Entry)entry))
                 {
                     result = cursor.GetEntry();
                     if (result != null)
@@ -786,8 +786,8 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 {
                     return false;
                 }
-                EntryCursor iter = context.CreateCursor(InclIds.EFFECTIVE);
-                if (iter.Seek(SeekOrigin.SEEK_SET, location))
+                EntryCursor iter = context.CreateCursor(InclIds.NOIDS);
+                if (iter.Seek(SeekOrigin.SeekBegin, location))
                 {
                     Entry e = iter.GetEntry();
                     if (e != null)
@@ -815,7 +815,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
         public override bool MoveToNextSibling()
         {
             EntryCursor cursor = stack.Peek(0).cursor;
-            if (!cursor.Seek(SeekOrigin.SEEK_CUR, 1))
+            if (!cursor.Seek(SeekOrigin.SeekCurrent, 1))
             {
                 return false;
             }
@@ -829,7 +829,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
         public override bool MoveToFirstSibling()
         {
             EntryCursor cursor = stack.Peek(0).cursor;
-            if (!cursor.Seek(SeekOrigin.SEEK_SET, 0))
+            if (!cursor.Seek(SeekOrigin.SeekBegin, 0))
             {
                 return false;
             }
@@ -847,7 +847,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             {
                 return false;
             }
-            if (!cursor.Seek(SeekOrigin.SEEK_CUR, -1))
+            if (!cursor.Seek(SeekOrigin.SeekCurrent, -1))
             {
                 return false;
             }
@@ -861,7 +861,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
         public override bool MoveToLastSibling()
         {
             EntryCursor cursor = stack.Peek(0).cursor;
-            if (!cursor.Seek(SeekOrigin.SEEK_END, 0))
+            if (!cursor.Seek(SeekOrigin.SeekEnd, 0))
             {
                 return false;
             }
@@ -891,8 +891,8 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 {
                     return false;
                 }
-                cursor = context.CreateCursor(InclIds.EFFECTIVE);
-                if (cursor.Seek(SeekOrigin.SEEK_END, 0))
+                cursor = context.CreateCursor(InclIds.NOIDS);
+                if (cursor.Seek(SeekOrigin.SeekEnd, 0))
                 {
                     result = cursor.GetEntry();
                     if (result != null)
@@ -1145,19 +1145,19 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                         }
                         switch (va.attrType)
                         {
-                            case AttributeType.NULLATTR:
+                            case AttributeType.Null:
                                 value.Append("NULL\t\"");
                                 break;
-                            case AttributeType.INTEGERATTR:
+                            case AttributeType.Integer:
                                 value.Append("INT\t\"");
                                 break;
-                            case AttributeType.REALATTR:
+                            case AttributeType.Real:
                                 value.Append("REAL\t\"");
                                 break;
-                            case AttributeType.STRINGATTR:
+                            case AttributeType.String:
                                 value.Append("STRING\t\"");
                                 break;
-                            case AttributeType.OBJECTATTR:
+                            case AttributeType.Object:
                                 value.Append("OBJECT    \"");
                                 break;
                             default:

@@ -31,12 +31,12 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 
             if (it.MoveToFirstChild())
             {
-                ci.InsertElement(it, eInsertLocation.kFIRST);
+                ci.InsertElement(it, eInsertLocation.BEFORE);
                 ci.Next();
                 ci.Next();
                 while (it.MoveToNextSibling())
                 {
-                    ci.InsertElement(it, eInsertLocation.kFIRST);
+                    ci.InsertElement(it, eInsertLocation.BEFORE);
                     ci.Next();
                     ci.Next();
                 }
@@ -47,7 +47,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 
         static public FICollection CreateFICollectionFromASIcf(FIIterator baseIterator, string cfInput)
         {
-            return FICollectionBase.CreateCollectionFromASIcf(baseIterator, cfInput);
+            return (FICollection)FICollectionBase.CreateCollectionFromASIcf(baseIterator, cfInput);
         }
 
         static public FIDocument CreateSimpleDocument(string application, string filename, string version, Entry top, Solver solver)

@@ -29,19 +29,19 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
         {
             Clear();
 
-            switch (type)
+            switch (attrType)
             {
-                case AttributeType.Empty:       // nothing to do
+                case AttributeType.Null:       // nothing to do
                     return;
 
-                case AttributeType.Int:         // translate to a string token
+                case AttributeType.Integer:         // translate to a string token
                     Token token = new Token();
                     token.type = TokenType.StringToken;
                     token.text = integerValue.ToString();
                     _tokens.Add(token);
                     return;
 
-                case AttributeType.Double:      // translate to a string token
+                case AttributeType.Real:      // translate to a string token
                     token = new Token();
                     token.type = TokenType.StringToken;
                     token.text = realValue.ToString();

@@ -1,0 +1,11 @@
+namespace Belnelia.ZALDETIA.FastIterator.Interfaces
+{
+    public enum GetXmlAttributes
+    {
+        NOATTR,
+        ALLATTR,
+        ATTRAPPAVAIL,
+        ATTREXCLUDES,
+        ATTRINCLUDES
+    }
+}

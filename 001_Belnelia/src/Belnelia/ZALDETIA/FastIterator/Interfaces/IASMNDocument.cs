@@ -1,0 +1,6 @@
+namespace Belnelia.ZALDETIA.FastIterator.Interfaces
+{
+    public interface IASMNDocument
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Belnelia.ZALDETIA.FastIterator.Interfaces
+{
+    public interface IASMNIterator
+    {
+        IASMNReference Reference { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Belnelia.ZALDETIA.FastIterator.Interfaces
+{
+    public interface IAttributeCollection
+    {
+        IASMNAttrCursor CreateAttributeCursor(IASMNNodeContainer source);
+    }
+}

@@ -1,0 +1,4 @@
+namespace Belnelia.ZALDETIA.FastIterator.Interfaces
+{
+    public delegate void MessageEventHandler(object sender, MessageEventArgs e);
+}

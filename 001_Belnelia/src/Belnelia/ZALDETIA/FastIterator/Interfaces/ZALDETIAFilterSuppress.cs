@@ -1,0 +1,9 @@
+namespace Belnelia.ZALDETIA.FastIterator.Interfaces
+{
+    public enum ZALDETIAFilterSuppress
+    {
+        ZALDETIAFilterIfGreater,
+        ZALDETIAFilterIfLess,
+        ZALDETIAFilterIfEqual
+    }
+}

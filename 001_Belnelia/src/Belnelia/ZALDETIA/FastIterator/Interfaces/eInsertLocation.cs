@@ -1,0 +1,8 @@
+namespace Belnelia.ZALDETIA.FastIterator.Interfaces
+{
+    public enum eInsertLocation
+    {
+        BEFORE,
+        AFTER
+    }
+}
