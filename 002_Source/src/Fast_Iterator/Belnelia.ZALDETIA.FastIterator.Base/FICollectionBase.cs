@@ -105,7 +105,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 			IteratorStack copy = new IteratorStack();
  
 			for ( int i = Count; i > 0; i-- )
-				copy.Add( Peek( i - 1 ) );
+				copy.Add( Peek( i - 1 ).Copy() );
             return copy;
 		}
 	}
@@ -191,7 +191,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 		public override FIAttribute[] GetAttributeValue( string attribute )
 		{
 			FICollectionIteratorBase iter = new FICollectionIteratorBase( this );
-			FIAttribute[] values = new FIAttribute[Count];
+			FIAttribute[] values = FIAttribute.CreateArray( Count );
 			int i = 0;
 			while ( !iter.AtEnd )
 			{
@@ -286,6 +286,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 			if ( baseIter.GetType() != typeof(FIIteratorBase ) )
 				throw new Exception("Can only restore collection with the "+
 					"same implementation of the iterator" );
+			restoreTop = ( (FIIteratorBase) baseIter ).TopEntry;
 
 			XmlTextReader reader = 
 				new XmlTextReader( new StringReader( xmlBackup ) );
@@ -638,10 +639,10 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 			IteratorStack stack = iter.Stack;
 			int level = stack.Count;
 			
-			for ( int i = level; i < 0;  i-- )
+			for ( int i = 1; i <= level;  i++ )
 			{
-				IteratorFrame frame = stack[ i - 1 ];
-				child = child.Find( frame.entry );
+				Entry entry = i < level ? stack[ i ].entry : iter.Entry;
+				child = child.Find( entry );
 				if ( child == null )
 					return null;
 			}
@@ -860,7 +861,6 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 				if (reader.NodeType == XmlNodeType.Element &&
 					reader.Name == "Path" )
 				{
-					reader.ReadString();
 					paths.Add( reader.ReadString() );
 				}
 			}
@@ -947,10 +947,17 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 			// now, add ourselves to the parent
 
 			if ( isTop == true )
+			{
+				element.Entry = restoreTop;
 				top = element;
+			}
 			else if ( parent != null )
+			{
+				element.Reacquire( false, false );
 				parent.AddChild( element );
-
+			}
+			if ( reader.IsEmptyElement )
+				return;
 
 			// child nodes
 
@@ -1302,6 +1309,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 		#region member variables
 
 		private CollectionElement top;
+		private Entry restoreTop;
 		private bool valid;
 		private bool dirtyList;
 		private StringCollection attributeNames;

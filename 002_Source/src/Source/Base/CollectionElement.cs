@@ -245,6 +245,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 
         protected internal void Clear()
         {
+            parent.RemoveChild(this);
             entry = null;
             tree = null;
 
@@ -257,7 +258,6 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 
             children = null;
             ids.Clear();
-            parent.RemoveChild(this);
             parent = null;
         }
 
@@ -355,18 +355,18 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                     // element exist so we do nothing
                 }
 
-                if (child.nextLeaf != null || child.previousLeaf != null)
+                if (child.previousLeaf != null || child.tree.firstLeaf == child)
                 {
                     // entry is in the tree as a leaf so we need to do something about it
-                    if (thisElem.nextLeaf != null || thisElem.previousLeaf != null)
-                    {
-                        // If there already specified in the tree then we just reposition them
-                        child.tree.LeafSplice(thisElem, child);
-                    }
-                    else
+                    if (thisElem.previousLeaf != null || tree.firstLeaf == thisElem)
                     {
                         // remove leaf specification from otherTree since this path does not exist in our tree.
                         child.tree.LeafRemove(child);
+                    }
+                    else
+                    {
+                        // If there already specified in the tree then we just reposition them
+                        child.tree.LeafSplice(thisElem, child);
                     }
                 }
 

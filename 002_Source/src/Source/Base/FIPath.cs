@@ -136,7 +136,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 t = pathspec.NextToken();        // eat "#"
                 if ((t = pathspec.Peek(0)) == null)
                 {
-                    error = new FIAttribute("Parse error, count expected following # in: ");
+                    error.String = "Parse error, count expected following # in: ";
                     error.Append((string)pathspec);
                     return;
                 }
@@ -147,7 +147,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                     t = pathspec.NextToken();    // eat "%"
                     if ((t = pathspec.Peek(0)) == null)
                     {
-                        error = new FIAttribute("Parse error, count expected following # in: ");
+                        error.String = "Parse error, count expected following # in: ";
                         error.Append((string)pathspec);
                         return;
                     }
@@ -177,7 +177,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 t = pathspec.NextToken();
                 if (t == null || t.type != TokenType.StringToken)
                 {
-                    error = new FIAttribute("Parse error, string expected in: ");
+                    error.String = "Parse error, string expected in: ";
                     error.Append((string)pathspec);
                     return;
                 }
@@ -185,9 +185,9 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 _attrname = t.text;
 
                 t = pathspec.NextToken();
-                if (t.type != TokenType.Delimeter || t.delim != ')')
+                if (t == null || t.type != TokenType.Delimeter || t.delim != ')')
                 {
-                    error = new FIAttribute("Parse error, ) expected in: ");
+                    error.String = "Parse error, ) expected in: ";
                     error.Append((string)pathspec);
                     return;
                 }
@@ -218,10 +218,10 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             if (t.type == TokenType.Delimeter && t.delim == '!')
             {
                 op = OP.NOT;
-                t = pathspec.NextToken();
+                t = pathspec.Peek(1);
                 if (!(t.type == TokenType.Delimeter && t.delim == '['))
                 {
-                    error = new FIAttribute("Parse error, [ expected in: ");
+                    error.String = "Parse error, [ expected in: ";
                     error.Append((string)pathspec);
                     return;
                 }
@@ -256,7 +256,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 
                 if (t.type == TokenType.Delimeter && t.delim != '[')
                 {
-                    error = new FIAttribute("Parse error, [ expected in: ");
+                    error.String = "Parse error, [ expected in: ";
                     error.Append((string)pathspec);
                     return;
                 }
@@ -277,7 +277,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                     t = pathspec.NextToken();
                     if (t == null || t.type != TokenType.StringToken)
                     {
-                        error = new FIAttribute("Parse error, string expected in: ");
+                        error.String = "Parse error, string expected in: ";
                         error.Append((string)pathspec);
                         return;
                     }
@@ -286,7 +286,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 }
                 if (t == null || t.delim != ']')
                 {
-                    error = new FIAttribute("Parse error, ] expected in: ");
+                    error.String = "Parse error, ] expected in: ";
                     error.Append((string)pathspec);
                     return;
                 }

@@ -173,7 +173,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
         public override int CompareTo(Object other)
         {
             if (other is FIReference)
-                return iterator.CompareTo(other);
+                return iterator.CompareTo(((FIReference)other).Iterator);
 
             // Otherwise, try to cast into FIReferenceBase
             if (other.GetType() != typeof(FIReferenceBase))   // any other cast will fail

@@ -31,7 +31,7 @@ namespace Belnelia.ZALDETIA.FastIterator
         #endregion members
 
     }
-    public abstract class Solver : MarshalByRefObject, IAttributeCollection, IASMNSolver 
+    public abstract class Solver : MarshalByRefObject, IAttributeCollection, IASMNSolver, IASMNContainedNode
     {
         #region members
         #region protected members
@@ -158,6 +158,26 @@ namespace Belnelia.ZALDETIA.FastIterator
         public IASMNAttrCursor Attributes
         {
             get { return CreateAttributeCursor(null); }
+        }
+
+        public void PushContainer(IASMNNodeContainer container)
+        {
+            ;
+        }
+
+        public IASMNNodeContainer CurrentContainer
+        {
+            get { return null; }
+        }
+
+        public IASMNNodeContainer PopContainer()
+        {
+            return null;
+        }
+
+        public bool ValidUnit(string uom)
+        {
+            return false;
         }
 
         public string Name

@@ -142,7 +142,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                     }
                     else
                     {
-                        attributeName = path._attrname;
+                        attributeName.String = path._attrname;
                     }
                     val = true;
                 }
@@ -272,7 +272,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 FIAttribute name = new FIAttribute();
                 if (attr.IsNull)
                 {
-                    if (qual._val.IsNull)
+                    if (qual._val == null || qual._val.IsNull)
                     {
                         return true;
                     }
@@ -1067,7 +1067,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 for (; level < Level; level++)
                 {
                     path += stack[level].entry.Name;
-                    GetIDsAttribute(val, level);
+                    val = GetIDsAttribute(val, level);
                     if (!val.IsNull)
                     {
                         path += '(';
@@ -1077,7 +1077,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                     path += '.';
                 }
                 path += entry.Name;
-                GetIDsAttribute(val, level);
+                val = GetIDsAttribute(val, level);
                 if (!val.IsNull)
                 {
                     path += '(';
@@ -1094,7 +1094,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             get
             {
                 FIAttribute val = new FIAttribute();
-                GetIDsAttribute(val, Level);
+                val = GetIDsAttribute(val, Level);
                 return val.String;
             }
         }
@@ -1506,7 +1506,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
         public override IASMNCollection CreateCollectionSelf()
         {
             FICollectionBase c = new FICollectionBase();
-            c.Merge((FIIterator)this);
+            c.Iterator.InsertElement(this, eInsertLocation.BEFORE);
             return (IASMNCollection)c;
         }
 

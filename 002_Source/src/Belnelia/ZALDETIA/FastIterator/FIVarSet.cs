@@ -43,7 +43,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
         {
             if (variables.ContainsKey(name.String))
             {
-                value = variables[name.String];
+                value = new FIAttribute(variables[name.String]);
                 return true;
             }
             value.SetNull();
