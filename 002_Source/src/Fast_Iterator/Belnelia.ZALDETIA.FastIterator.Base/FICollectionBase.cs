@@ -417,6 +417,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 			top = null;
 			firstLeaf = null;
 			lastLeaf = null;
+			leafCount = 0;
 		}
 
 		/// <summary>

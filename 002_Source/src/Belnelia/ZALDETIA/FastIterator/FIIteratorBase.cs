@@ -1397,7 +1397,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 error.String = "No entry";
                 return error;
             }
-            return entry.SetApplicationUnit(unit, error);
+            return error = entry.SetApplicationUnit(unit, error);
         }
 
         /// <summary>
