@@ -157,10 +157,11 @@ namespace Belnelia.ZALDETIA.FastIterator
         {
             return val.String;
         }
+
+        public AttributeType attrType;
         #endregion public members
 
         #region protected members
-        public AttributeType attrType;
         protected bool booleanValue;
         protected int integerValue;
         protected double realValue;
