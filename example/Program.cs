@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Belnelia.ZALDETIA.FastIterator;
 using Belnelia.ZALDETIA.FastIterator.Base;
 using Belnelia.ZALDETIA.FastIterator.Interfaces;
@@ -21,9 +22,12 @@ namespace Belnelia.ZALDETIA.FastIterator.Example
                     .Add(new ExampleEntry("NAME", "Name", "spare")));
             ExampleEntry streams = new ExampleEntry("Streams", "Folder")
                 .Add(new ExampleEntry("S1", "Stream", 10.0, "K"));
-            return new TopEntry(new ExampleContext(
-                new System.Collections.Generic.List<Entry> { blocks, streams },
-                new System.Collections.Generic.List<Entry>()));
+            return Top(new List<Entry> { blocks, streams });
+        }
+
+        public static TopEntry Top(List<Entry> children)
+        {
+            return new TopEntry(new ExampleContext(children, new List<Entry>()));
         }
 
         public static ExampleEntry Block(string name, double temp, double pres, string label)

@@ -164,7 +164,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Tests
         public void InvalidatedCollectionReacquiresItsEntriesByName()
         {
             List<Entry> blocks = new List<Entry> { new ExampleEntry("B1", "Block", 1) };
-            TopEntry top = new TopEntry(new ExampleContext(blocks, new List<Entry>()));
+            TopEntry top = Program.Top(blocks);
             FICollection collection = Creator.CreateCollectionFromChildren(Creator.FIIterator(top, false));
             blocks[0] = new ExampleEntry("B1", "Block", 2);
             collection.Invalidate();
@@ -179,7 +179,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Tests
         public void EntryEventsArePassedOnByTheCollection()
         {
             ExampleEntry temp = new ExampleEntry("TEMP", "Temperature", 1.0, "C");
-            TopEntry top = new TopEntry(new ExampleContext(new List<Entry> { temp }, new List<Entry>()));
+            TopEntry top = Program.Top(new List<Entry> { temp });
             FICollection collection = Creator.CreateCollectionFromChildren(Creator.FIIterator(top, false));
             object changed = null, deleted = null;
             collection.DataChanged += (s, e) => changed = s;

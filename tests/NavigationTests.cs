@@ -77,8 +77,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Tests
         {
             ExampleEntry loop = new ExampleEntry("Loop", "Folder");
             loop.Add(loop);
-            TopEntry top = new TopEntry(new ExampleContext(new System.Collections.Generic.List<Entry> { loop },
-                new System.Collections.Generic.List<Entry>()));
+            TopEntry top = Program.Top(new System.Collections.Generic.List<Entry> { loop });
             FIIterator guarded = Creator.FIIterator(top, false);
             Assert.True(guarded.MoveToChild("Loop.Loop"));
             Assert.False(guarded.HasChildren);

@@ -63,8 +63,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Tests
         {
             ExampleEntry temp = new ExampleEntry("TEMP", "Temperature", 1.0, "C");
             ExampleEntry block = new ExampleEntry("B1", "Block").Add(temp);
-            TopEntry top = new TopEntry(new ExampleContext(new System.Collections.Generic.List<Entry> { block },
-                new System.Collections.Generic.List<Entry>()));
+            TopEntry top = Program.Top(new System.Collections.Generic.List<Entry> { block });
             FIIterator it = Creator.FIIterator(top, false);
             it.MoveToChild("B1.TEMP");
             FIReference reference = it.Reference;
