@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using Belnelia.ZALDETIA.FastIterator.Base;
+using Belnelia.ZALDETIA.FastIterator.Example;
 using Belnelia.ZALDETIA.FastIterator.Interfaces;
 using Xunit;
 
@@ -51,6 +53,24 @@ namespace Belnelia.ZALDETIA.FastIterator.Tests
             FICollection restored = Creator.FICollection();
             restored.Restore(top, collection.Backup());
             Assert.Equal("Top.Streams.S1,Top.Blocks.B2.NAME,Top.Blocks.B1.TEMP", CollectionTests.Walk(restored));
+        }
+
+        [Fact]
+        public void RestoreReplacesTheCollection()
+        {
+            TopEntry top = Program.Top(new List<Entry> { new ExampleEntry("A&B", "Block", 1), new ExampleEntry("C", "Block", 2) });
+            FIIterator it = Creator.FIIterator(top, false);
+            FICollection collection = Creator.CreateCollectionFromChildren(it);
+            FICollection restored = Creator.FICollection();
+            restored.Restore(it, collection.Backup());
+            Assert.Equal("Top.A&B,Top.C", CollectionTests.Walk(restored));
+            collection.RemoveAt(1);
+            restored.Restore(it, collection.Backup());
+            Assert.Equal(1, restored.Count);
+            Assert.Equal("Top.A&B", CollectionTests.Walk(restored));
+            collection.RemoveAt(0);
+            restored.Restore(it, collection.Backup());
+            Assert.Equal(0, restored.Count);
         }
 
         [Fact]

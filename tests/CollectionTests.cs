@@ -49,7 +49,10 @@ namespace Belnelia.ZALDETIA.FastIterator.Tests
             Assert.True(ci.SetValueAttribute(4.5, ref error).IsNull);
             Assert.True(ci.SetValueAndUnitsAttributes(60.0, "psi", ref error).IsNull);
             Assert.Equal("psi", ci.GetNamedAttribute("uom", ref value).String);
+            Assert.Equal("Unit not supported: xyz", ci.SetValueAndUnitsAttributes(1.0, "xyz", ref error).String);
+            Assert.StartsWith("Attribute: nothing", ci.SetNamedAttribute("nothing", 1, ref error).String);
             Assert.Equal("Not Supported", ci.SetApplicationUnit("bar", ref error).String);
+            Assert.Equal("Not Supported", error.String);
             ci.SetDisplayUnit("bar", ref error);
             Assert.Equal("bar", ((IASMNNodeContainer)collection.GetAttribute("value")[1]).Unit);
             Assert.False(ci.Next() && ci.Next());
@@ -69,6 +72,9 @@ namespace Belnelia.ZALDETIA.FastIterator.Tests
             Assert.Equal(0, empty.Count);
             Assert.False(empty.Iterator.Reset());
             Assert.Equal("", Walk(empty.Clone));
+            Assert.Equal(-1, empty.IndexOf(temp));
+            Assert.False(empty.Remove(temp));
+            Assert.Null(empty.AtTop);
         }
 
         [Fact]

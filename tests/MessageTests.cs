@@ -81,6 +81,11 @@ namespace Belnelia.ZALDETIA.FastIterator.Tests
             Assert.False(filter.Filtered(Log, chain.GetAt(0)));
             filter.Clear(Screen);
             Assert.Same(chain, filter.Filter(Screen, chain));
+            filter.SuppressAll(Log);
+            filter.SuppressAll(Screen);
+            filter.Clear(Screen);
+            Assert.True(filter.Filtered(Log, chain.GetAt(0)));
+            Assert.False(filter.Filtered(Screen, chain.GetAt(0)));
         }
     }
 }

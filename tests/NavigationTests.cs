@@ -69,6 +69,8 @@ namespace Belnelia.ZALDETIA.FastIterator.Tests
             deeper.MoveToFirstChild();
             Assert.Equal(-1, b1.CompareTo(deeper));
             Assert.Equal(1, deeper.CompareTo(b1));
+            Assert.True(b2.CompareTo(deeper) > 0);
+            Assert.True(deeper.CompareTo(b2) < 0);
             Assert.Equal(-2, b1.CompareTo("B1"));
         }
 

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using Belnelia.ZALDETIA.FastIterator.Base;
+using Belnelia.ZALDETIA.FastIterator.Example;
 using Xunit;
 
 namespace Belnelia.ZALDETIA.FastIterator.Tests
@@ -85,6 +87,26 @@ namespace Belnelia.ZALDETIA.FastIterator.Tests
             Assert.Equal("second", it.IDs);
             Assert.False(it.SingleStepSideways(new FIParser("B2").CreatePath(error)));
             Assert.False(it.SingleStepSideways(new FIParser("B2#1").CreatePath(error)));
+        }
+
+        private class LeafEntry : ExampleEntry
+        {
+            public LeafEntry() : base("Leaf", "Leaf")
+            {
+            }
+
+            public override Context GetContext()
+            {
+                return null;
+            }
+        }
+
+        [Fact]
+        public void NoStepGoesBelowAnEntryWithoutAContext()
+        {
+            FIIterator it = Creator.FIIterator(Program.Top(new List<Entry> { new LeafEntry() }), false);
+            Assert.False(it.MoveToChild("Leaf.X"));
+            Assert.Equal("Top", it.CurrentPath);
         }
 
         [Theory]

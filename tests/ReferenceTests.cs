@@ -68,6 +68,8 @@ namespace Belnelia.ZALDETIA.FastIterator.Tests
             it.MoveToChild("B1.TEMP");
             FIReference reference = it.Reference;
             object changed = null, deleted = null;
+            temp.Changed();
+            temp.Delete();
             reference.DataChanged += (s, e) => changed = s;
             reference.Deleted += (s, e) => deleted = s;
             temp.Changed();

@@ -33,6 +33,19 @@ namespace Belnelia.ZALDETIA.FastIterator.Tests
             public override void Resume()
             {
             }
+
+            public override bool RestoreState(string state)
+            {
+                return state == "saved";
+            }
+
+            public void Notify()
+            {
+                OnStateChanged();
+                OnSolveFailed(new FIMessageChain());
+                OnSolveSucceeded(new FIMessageChain());
+                OnSolveMessage(this, new FIMessageChain());
+            }
         }
 
         [Theory]
@@ -75,6 +88,12 @@ namespace Belnelia.ZALDETIA.FastIterator.Tests
             Assert.False(reached.CanSolve(out messages));
             Assert.Equal("No solver", messages.Text(0));
             Assert.False(reached.RestoreState("state"));
+            Assert.True(reached.RestoreState("saved"));
+            solver.Notify();
+            int raised = 0;
+            solver.StateChanged += (s, e) => raised++;
+            solver.Notify();
+            Assert.Equal(1, raised);
 
             Assert.IsType<FIMessageFilter>(reached.Filter);
             FIMessageFilter filter = new FIMessageFilter();

@@ -32,6 +32,8 @@ namespace Belnelia.ZALDETIA.FastIterator.Tests
             Assert.True(it.MoveToParent() && it.MoveToParent());
             Assert.True(it.GetVar("unit", ref value));
             Assert.Equal("C", value.String);
+            it.SetVar("unit", new FIAttribute());
+            Assert.False(it.GetVar("unit", ref value));
         }
 
         [Fact]

@@ -36,6 +36,11 @@ namespace Belnelia.ZALDETIA.FastIterator.Tests
                 Xml(GetXmlAttributes.ATTREXCLUDES, "value", "path"));
             Assert.Contains("<Node id=\"TEMP\" value=\"80\"/>", Xml(GetXmlAttributes.ATTRINCLUDES, "value"));
             Assert.Contains("<Node id=\"TEMP\"/>", Xml(GetXmlAttributes.ATTRINCLUDES));
+
+            FIIterator name = Trees.At("Blocks.B1.NAME");
+            name.SetAttributeValue("value", "a<b & \"c\"");
+            FIAttribute xml = new FIAttribute();
+            Assert.Contains("value=\"a&lt;b &amp; &quot;c&quot;\"", name.GetXML(ref xml, GetXmlAttributes.ALLATTR, null).String);
         }
     }
 }

@@ -158,6 +158,8 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 		{
 			get
 			{
+				if ( top == null )
+					return null;
 				return new FIIteratorBase( top.Entry, true, top );
 			}
 		}
@@ -287,6 +289,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 				throw new Exception("Can only restore collection with the "+
 					"same implementation of the iterator" );
 			restoreTop = ( (FIIteratorBase) baseIter ).TopEntry;
+			Clear();
 
 			XmlTextReader reader = 
 				new XmlTextReader( new StringReader( xmlBackup ) );
@@ -315,7 +318,8 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 			}
 			
 			FIIteratorBase iter = (FIIteratorBase) baseIter;
-			top.Entry = iter.TopEntry;
+			if ( top != null )
+				top.Entry = iter.TopEntry;
 			this.Reacquire();
 		} 
 
@@ -636,6 +640,8 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 		private CollectionElement Find( FIIterator iterator )
 		{
 			CollectionElement child = top;
+			if ( child == null )
+				return null;
 			FIIteratorBase iter = (FIIteratorBase) iterator;
 			IteratorStack stack = iter.Stack;
 			int level = stack.Count;
@@ -662,10 +668,14 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 			if ( element.Previous != null || firstLeaf == element ||
 				 element.Count != 0 )
 				return;
-			element.Clear();
 			CollectionElement parent = element.Parent;
 			if ( parent != null )
+			{
+				element.Clear();
 				RemoveElement( parent );
+			}
+			else
+				Clear();
 			dirtyList = true;
 		}
 		

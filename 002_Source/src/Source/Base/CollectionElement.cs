@@ -193,7 +193,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 
                     output += spaces;
                     output += "<Pathnode id=\"";
-                    output += key;
+                    output += System.Security.SecurityElement.Escape(key);
                     output += "\"";
 
                     if (previousLeaf != null || tree.firstLeaf == this)
@@ -249,7 +249,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             entry = null;
             tree = null;
 
-            IDictionaryEnumerator it = children.GetEnumerator();
+            IDictionaryEnumerator it = ((SortedList)children.Clone()).GetEnumerator();
             while (it.MoveNext())
             {
                 CollectionElement child = (CollectionElement)it.Value;

@@ -154,8 +154,14 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 
                     _countattr = new FIAttribute(t.text);
                 }
+                else if (!int.TryParse(t.text, out int count))
+                {
+                    error.String = "Parse error, count expected following # in: ";
+                    error.Append((string)pathspec);
+                    return;
+                }
                 else
-                    _countattr = new FIAttribute(Convert.ToInt32(t.text));
+                    _countattr = new FIAttribute(count);
 
                 t = pathspec.NextToken();        // eat count var
                 if ((t = pathspec.Peek(0)) == null)
@@ -219,7 +225,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             {
                 op = OP.NOT;
                 t = pathspec.Peek(1);
-                if (!(t.type == TokenType.Delimeter && t.delim == '['))
+                if (t == null || !(t.type == TokenType.Delimeter && t.delim == '['))
                 {
                     error.String = "Parse error, [ expected in: ";
                     error.Append((string)pathspec);
@@ -248,13 +254,13 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 }
 
                 // Check for not
-                if (t.type == TokenType.Delimeter && t.delim == '!')
+                if (t != null && t.type == TokenType.Delimeter && t.delim == '!')
                 {
                     op |= OP.NOT;
                     t = pathspec.NextToken();
                 }
 
-                if (t.type == TokenType.Delimeter && t.delim != '[')
+                if (t == null || t.type != TokenType.Delimeter || t.delim != '[')
                 {
                     error.String = "Parse error, [ expected in: ";
                     error.Append((string)pathspec);

@@ -20,7 +20,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 
         protected internal bool HasId
         {
-            get { return attributeId.IsNull; }
+            get { return !attributeId.IsNull; }
         }
 
         protected internal FIAttribute Id

@@ -139,15 +139,15 @@ namespace Belnelia.ZALDETIA.FastIterator
         }
         protected virtual void OnDelete()
         {
-            fDeleted(this, EventArgs.Empty);
+            fDeleted?.Invoke(this, EventArgs.Empty);
         }
         protected virtual void OnDataChanged(object Source)
         {
-            fDataChanged(this, EventArgs.Empty);
+            fDataChanged?.Invoke(this, EventArgs.Empty);
         }
         protected virtual void OnStructureChanged(object Source)
         {
-            fStructureChanged(this, EventArgs.Empty);
+            fStructureChanged?.Invoke(this, EventArgs.Empty);
         }
         #endregion events
 

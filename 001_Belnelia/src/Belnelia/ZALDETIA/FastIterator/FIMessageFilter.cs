@@ -44,7 +44,7 @@ namespace Belnelia.ZALDETIA.FastIterator
 
         public void Clear(ZALDETIAFilterDestination destination)
         {
-            filters.Clear();
+            filters.RemoveAll(fi => fi.destination == destination);
         }
 
         public void FilterNumber(int number, ZALDETIAFilterSuppress action, ZALDETIAFilterDestination destination)
@@ -174,7 +174,7 @@ namespace Belnelia.ZALDETIA.FastIterator
         private int number;
         private eType type;
         private ZALDETIAFilterSuppress action;
-        private ZALDETIAFilterDestination destination;
+        internal ZALDETIAFilterDestination destination;
         #endregion private
     }
 }

@@ -60,27 +60,27 @@ namespace Belnelia.ZALDETIA.FastIterator
         protected virtual void OnSolveFailed(FIMessageChain messages)
         {
             MessageEventArgs e = new MessageEventArgs(messages);
-            SolveFailed(this, e); 
+            SolveFailed?.Invoke(this, e); 
         }
         public virtual event MessageEventHandler SolveSucceeded;
         protected virtual void OnSolveSucceeded(FIMessageChain messages)
         {
             MessageEventArgs e = new MessageEventArgs(messages);
-            SolveSucceeded(this, e); 
+            SolveSucceeded?.Invoke(this, e); 
         }
 
         public virtual event MessageEventHandler SolverMessage;
         protected virtual void OnSolveMessage(object Source, FIMessageChain messages)
         {
             MessageEventArgs e = new MessageEventArgs(messages);
-            SolverMessage(Source, e);
+            SolverMessage?.Invoke(Source, e);
         }
 
         public virtual event EventHandler StateChanged;
 
         protected virtual void OnStateChanged()
         {
-            StateChanged(this, EventArgs.Empty);
+            StateChanged?.Invoke(this, EventArgs.Empty);
         }
         #endregion events
         #endregion virtual members
@@ -147,7 +147,7 @@ namespace Belnelia.ZALDETIA.FastIterator
 
         bool IASMNSolver.RestoreState(string state)
         {
-            return false;
+            return RestoreState(state);
         }
 
         public virtual double Time

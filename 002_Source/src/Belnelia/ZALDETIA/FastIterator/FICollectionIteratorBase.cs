@@ -156,11 +156,11 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             if (current != null &&
                 current.Entry != null)
             {
+                error.SetNull();
                 current.Entry.PushContainer((IASMNNodeContainer)current);
                 current.Entry.SetNamedAttribute((string)attribute, value,
                     ref error);
                 current.Entry.PopContainer();
-                error.SetNull();
                 return error;
             }
             error.String = "No entry";
@@ -179,10 +179,10 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             if (current != null &&
                 current.Entry != null)
             {
+                error.SetNull();
                 current.Entry.PushContainer((IASMNNodeContainer)current);
                 current.Entry.SetValueAttribute(value, ref error);
                 current.Entry.PopContainer();
-                error.SetNull();
                 return error;
             }
             error.String = "No entry";
@@ -199,10 +199,10 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             if (current != null &&
                 current.Entry != null)
             {
+                error.SetNull();
                 current.Entry.PushContainer((IASMNNodeContainer)current);
                 current.Entry.SetValueAndUnitsAttributes(value, unit, ref error);
                 current.Entry.PopContainer();
-                error.SetNull();
                 return error;
             }
             error.String = "No entry";
@@ -293,7 +293,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 error.String = "No entry";
                 return error;
             }
-            return current.Entry.SetApplicationUnit(unit, error);
+            return error = current.Entry.SetApplicationUnit(unit, error);
         }
     }
 }

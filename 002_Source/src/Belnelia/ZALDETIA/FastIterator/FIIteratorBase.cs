@@ -375,6 +375,10 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 return false;
             }
             Context context = entry.GetContext();
+            if (context == null)
+            {
+                return false;
+            }
             EntryCursor iter = context.CreateCursor(InclIds.NOIDS);
             if (iter.SeekByKey(SeekOrigin.SeekBegin, name))
             {
@@ -510,7 +514,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                     attribute = iter.Current;
                     av = attribute.StringVal;
                     xml.Append(" id=\"");
-                    xml.Append((string)av);
+                    xml.Append(System.Security.SecurityElement.Escape((string)av));
                     xml.Append("\"");
                 }
 
@@ -526,7 +530,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                         xml.Append(" ");
                         xml.Append((string)an);
                         xml.Append("=\"");
-                        xml.Append((string)av);
+                        xml.Append(System.Security.SecurityElement.Escape((string)av));
                         xml.Append("\"");
                     }
                     more = iter.Seek(SeekOrigin.SeekCurrent, 1);
@@ -1113,20 +1117,20 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             FIAttribute va = new FIAttribute();
             FIAttribute dummy = new FIAttribute();
             value.Append("Frame\tVariable\t\tType\tValue\n");
-            for (int l = 0; l < Level; l++)
+            for (int l = 0; l <= Level; l++)
             {
                 bool found = true;
-                set = stack[l].variableSet;
+                set = l < Level ? stack[l].variableSet : variableSet;
                 for (int i = 0; set.GetNthVar(i, vn, ref va); i++)
                 {
                     int j;
-                    for (j = l + 1; j < Level; j++)
+                    for (j = l + 1; j <= Level; j++)
                     {
-                        innerSet = stack[j].variableSet;
+                        innerSet = j < Level ? stack[j].variableSet : variableSet;
                         if (innerSet.GetVar(vn, ref dummy))
                             break;
                     }
-                    if (j >= Level)
+                    if (j > Level)
                     {
                         if (found)
                         {
@@ -1327,11 +1331,13 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             n = lhsLevel - rhsLevel;
             if (n < 0)
             {
-                return -1;
+                co = (CompareOrder)entry.CompareTo(rhs.stack[lhsLevel].entry);
+                return co != CompareOrder.EQUAL ? (int)co : -1;
             }
             if (n > 0)
             {
-                return 1;
+                co = (CompareOrder)lhs.stack[rhsLevel].entry.CompareTo(rhs.entry);
+                return co != CompareOrder.EQUAL ? (int)co : 1;
             }
             return entry.CompareTo(rhs.entry);
         }

@@ -32,7 +32,8 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             {
                 variables.Remove(name.String);
             }
-            variables[name.String] = new FIAttribute(value);
+            else
+                variables[name.String] = new FIAttribute(value);
         }
 
         /// <summary>Get an FIIterator variable</summary>

@@ -84,8 +84,14 @@ namespace Belnelia.ZALDETIA.FastIterator
 				lock (entry)
 				{
 					entry.PushContainer(this);
-					setMethod.Invoke(entry, args);
-					entry.PopContainer();
+					try
+					{
+						setMethod.Invoke(entry, args);
+					}
+					finally
+					{
+						entry.PopContainer();
+					}
 				}
 			}
 			else
@@ -108,8 +114,14 @@ namespace Belnelia.ZALDETIA.FastIterator
 				lock (entry)
 				{
 					entry.PushContainer(this);
-					attributeValue = (FIAttribute)getMethod.Invoke(entry, null);
-					entry.PopContainer();
+					try
+					{
+						attributeValue = (FIAttribute)getMethod.Invoke(entry, null);
+					}
+					finally
+					{
+						entry.PopContainer();
+					}
 				}
 			}
 
