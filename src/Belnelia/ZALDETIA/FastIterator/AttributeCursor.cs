@@ -407,7 +407,7 @@ namespace Belnelia.ZALDETIA.FastIterator
 						count++;
 				}
 				
-				return (int) count;
+				return count;
 			}
 		}
 
@@ -451,7 +451,7 @@ namespace Belnelia.ZALDETIA.FastIterator
 		/// Checks to see if the cursor is past the last attribute.
 		/// </summary> 
 		/// <returns>True if the cursor is past the last attribute, false otherwise</returns>
-		public bool AtEnd { get { return (int) attributeNames.Count == current; } }
+		public bool AtEnd { get { return attributeNames.Count == current; } }
 
 		/// <summary>
 		/// Moves the cursor to the previous attribute.

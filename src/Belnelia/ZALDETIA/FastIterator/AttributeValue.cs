@@ -95,7 +95,7 @@ namespace Belnelia.ZALDETIA.FastIterator
 				}
 			}
 			else
-				error = (FIError)"Not supported";
+				error = "Not supported";
 
 			return error;
 		}

@@ -79,7 +79,7 @@ namespace Belnelia.ZALDETIA.FastIterator
                 {
                     MethodInfo hMethod = ac.hasMethods[attributeName];
                     if (!(bool)hMethod.Invoke(this, null))
-                        return error = (FIError)("Attribute: " + attributeName + " not present"); 
+                        return error = "Attribute: " + attributeName + " not present"; 
                 }
                 if (ac.setMethods.ContainsKey(attributeName))
                 {
@@ -88,7 +88,7 @@ namespace Belnelia.ZALDETIA.FastIterator
                     return error;
                 }
             }
-            return error=(FIError)("Attribute: " + attributeName + " not suuported");
+            return error="Attribute: " + attributeName + " not suuported";
 
         }
 
@@ -99,22 +99,22 @@ namespace Belnelia.ZALDETIA.FastIterator
 
         public virtual FIError SetApplicationUnit(FIAttribute unit, FIError error)
         {
-            return error = (FIError)"Not Supported" ;
+            return error = "Not Supported" ;
         }
 
         public virtual FIError SetValueAttribute(FIAttribute attributeValue, ref FIError error)
         {
-            return error=(FIError)"Not Supported";
+            return error="Not Supported";
         }
 
         public virtual FIError SetValueAndUnitsAttributes(FIAttribute attributeValue, FIAttribute attrunit, ref FIError error)
         {
-            return error=(FIError)"Not Supported";
+            return error="Not Supported";
         }
 
         public virtual FIError  SetDisplayUnit(FIAttribute unit, FIAttribute quantity, ref FIError error)
         {
-            return error = (FIError)"Not Supported";
+            return error = "Not Supported";
         }
 
         public virtual Solver GetSolver()

@@ -48,7 +48,7 @@ namespace Belnelia.ZALDETIA.FastIterator
 
     public FIAttribute GetAttributeValue(string attributeName) {
       FIAttribute attribValue = new FIAttribute();
-      GetNamedAttribute((FIAttribute) attributeName, ref attribValue);
+      GetNamedAttribute(attributeName, ref attribValue);
       return attribValue;
     }
 
@@ -56,7 +56,7 @@ namespace Belnelia.ZALDETIA.FastIterator
 
     public bool SetAttributeValue(string attributeName, FIAttribute newValue) { 
       FIError err = new FIError();
-      SetNamedAttribute((FIAttribute) attributeName, newValue, ref err);
+      SetNamedAttribute(attributeName, newValue, ref err);
       return err.IsNull;
     }
 

@@ -38,7 +38,7 @@ namespace Belnelia.ZALDETIA.FastIterator
 
 		public FIMessageInfo  GetAt(int location)
     {
-      return (FIMessageInfo) messages[location];
+      return messages[location];
     }
     
     public void  RemoveAt(int location)
@@ -61,7 +61,7 @@ namespace Belnelia.ZALDETIA.FastIterator
     public int  Number(int location)
     {
       if (messages.Count > location)
-	return ((FIMessageInfo) GetAt(location)).Number;
+	return GetAt(location).Number;
       return 0;
     }
 

@@ -23,9 +23,9 @@ namespace Belnelia.ZALDETIA.FastIterator
         {
             get
             {
-                FIAttribute attrname = new FIAttribute();
-                GetNamedAttribute((FIAttribute)"value", ref attrname);
-                return attrname.IsNull;
+                FIAttribute value = new FIAttribute();
+                GetNamedAttribute("value", ref value);
+                return value.IsNull;
 
             }
 

@@ -96,11 +96,11 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             get
             {
                 int count = 0;
-                IDictionaryEnumerator test = children.GetEnumerator();
-                while (test.MoveNext())
+                IDictionaryEnumerator it = children.GetEnumerator();
+                while (it.MoveNext())
                 {
                     count++;
-                    Object o = test.Value;
+                    Object o = it.Value;
                     if (o != null)
                     {
                         CollectionElement elem = (CollectionElement)o;
@@ -263,7 +263,6 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 
         protected internal void GetIds()
         {
-            FIAttribute valueAttr = (FIAttribute)"value";
             ids.Clear();
             matchIndex = 0;
             EntryCursor cursor = entry.GetContext().CreateCursor(InclIds.IDSONLY);
@@ -290,7 +289,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 IDFrame f = new IDFrame();
                 Entry ent = cursor.GetEntry();
                 FIAttribute tmpValue = new FIAttribute();
-                ent.GetNamedAttribute((string)valueAttr, ref tmpValue);
+                ent.GetNamedAttribute("value", ref tmpValue);
                 f.Id = tmpValue;
                 ids.Add(f);
                 cursor.Seek(SeekOrigin.SeekCurrent, 1);
@@ -299,7 +298,6 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 
         private bool IdsMatch(int matchCount)
         {
-            FIAttribute valueAttr = (FIAttribute)"value";
             FIAttribute tmpValue = new FIAttribute();
             EntryCursor cursor = entry.GetContext().CreateCursor(InclIds.IDSONLY);
             if (cursor.AtEnd() && parent != null)
@@ -314,7 +312,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                     return false;
 
                 Entry ent = cursor.GetEntry();
-                ent.GetNamedAttribute((string)valueAttr, ref tmpValue);
+                ent.GetNamedAttribute("value", ref tmpValue);
                 IDFrame f = ids[i];
                 if (f.Id.CompareTo(tmpValue) != 0)
                     return false;

@@ -8,14 +8,12 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
     {
         static public FIIterator FIIterator(Entry entry, bool allowRecursion)
         {
-            FIIterator it = new FIIteratorBase(entry, allowRecursion);
-            return it;
+            return new FIIteratorBase(entry, allowRecursion);
         }
 
         static public FICollection FICollection()
         {
-            FICollectionBase coll = new FICollectionBase();
-            return coll;
+            return new FICollectionBase();
         }
 
         /// <summary>

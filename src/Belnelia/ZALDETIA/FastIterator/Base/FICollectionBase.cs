@@ -23,7 +23,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 		public IteratorFrame Copy()
 		{
 			return new IteratorFrame( entry, cursor.Clone(),
-				(FIVarSet) variableSet.Copy() )
+				variableSet.Copy() )
 				{ valid = valid};
 		}
  
@@ -211,15 +211,15 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 		/// </summary>
 		public override IASMNAttribute[] GetAttribute( String name ) 
 		{
-			IASMNAttribute[] Return = new IASMNAttribute[leafCount];
+			IASMNAttribute[] attributes = new IASMNAttribute[leafCount];
 			CollectionElement item = firstLeaf;
 			int ii = 0;
 			for ( ; item != null; item = item.Next )
 			{
 				IASMNAttrCursor cursor = item.Entry.CreateAttributeCursor( item );
-				Return[ii++] = cursor.Find( name );
+				attributes[ii++] = cursor.Find( name );
 			}
-			return Return;
+			return attributes;
 		}
 
 		/// <summary>
@@ -708,7 +708,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 		protected internal CollectionElement Merge( FIIterator iter )
 		{
 			dirtyList = true;
-			CollectionElement top, helem, telem;
+			CollectionElement helem, telem;
 			// Retrieve the stack frame of the iterator.
 			FIIteratorBase iterator = (FIIteratorBase) iter;
 			IteratorStack stack = iterator.Stack;

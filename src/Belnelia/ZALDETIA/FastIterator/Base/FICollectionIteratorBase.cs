@@ -133,7 +133,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             if (current != null &&
                 current.Entry != null)
             {
-                current.Entry.PushContainer((IASMNNodeContainer)current);
+                current.Entry.PushContainer(current);
                 current.Entry.GetNamedAttribute((string)attribute, ref value);
                 current.Entry.PopContainer();
                 return value;
@@ -157,7 +157,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 current.Entry != null)
             {
                 error.SetNull();
-                current.Entry.PushContainer((IASMNNodeContainer)current);
+                current.Entry.PushContainer(current);
                 current.Entry.SetNamedAttribute((string)attribute, value,
                     ref error);
                 current.Entry.PopContainer();
@@ -180,7 +180,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 current.Entry != null)
             {
                 error.SetNull();
-                current.Entry.PushContainer((IASMNNodeContainer)current);
+                current.Entry.PushContainer(current);
                 current.Entry.SetValueAttribute(value, ref error);
                 current.Entry.PopContainer();
                 return error;
@@ -200,7 +200,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 current.Entry != null)
             {
                 error.SetNull();
-                current.Entry.PushContainer((IASMNNodeContainer)current);
+                current.Entry.PushContainer(current);
                 current.Entry.SetValueAndUnitsAttributes(value, unit, ref error);
                 current.Entry.PopContainer();
                 return error;
@@ -251,22 +251,22 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
         /// <returns>true if merge suceeded</returns>
         public override bool InsertCollection(IASMNCollection other, eInsertLocation loc)
         {
-            FICollectionBase collection2 = other as FICollectionBase;
-            if (collection2 == null)
+            FICollectionBase otherCollection = other as FICollectionBase;
+            if (otherCollection == null)
             {
                 return false;
             }
-            CollectionElement[] save = collection2.LeafSave();
-            collection.Merge(collection2);
+            CollectionElement[] save = otherCollection.LeafSave();
+            collection.Merge(otherCollection);
             if (loc == eInsertLocation.BEFORE)
             {
-                collection.LeafInsertBefore(collection2, current);
+                collection.LeafInsertBefore(otherCollection, current);
             }
             else
             {
-                collection.LeafInsertAfter(collection2, current);
+                collection.LeafInsertAfter(otherCollection, current);
             }
-            collection2.LeafRestore(save);
+            otherCollection.LeafRestore(save);
             return true;
         }
 

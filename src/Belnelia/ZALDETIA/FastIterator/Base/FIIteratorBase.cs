@@ -211,9 +211,8 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string message = ex.Message;
             }
             return false;
         }
@@ -229,7 +228,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             bool value = true;
             if (path._quals.Count > 0)
             {
-                FIPathBase.Qual qual = (FIPathBase.Qual)path._quals[0];
+                FIPathBase.Qual qual = path._quals[0];
                 value = CheckQualifier(qual);
                 if ((qual._op & FIPathBase.OP.NOT) != 0)
                     value = !value;
@@ -237,7 +236,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 {
                     for (int i = 1; i < path._quals.Count; i++)
                     {
-                        qual = (FIPathBase.Qual)path._quals[i];
+                        qual = path._quals[i];
                         if ((qual._op & FIPathBase.OP.OR) != 0)
                         {
                             if (value)
@@ -342,15 +341,14 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 EntryCursor iter = context.CreateCursor(InclIds.IDSONLY);
                 if (iter.Seek(SeekOrigin.SeekBegin, 0))
                 {
-                    FIAttribute aname = "value";
                     FIAttribute tmp = new FIAttribute();
                     entry = iter.GetEntry();
-                    entry.GetNamedAttribute((string)aname, ref ids);
+                    entry.GetNamedAttribute("value", ref ids);
                     while (iter.Seek(SeekOrigin.SeekCurrent, 1))
                     {
                         ids.Append(", ");
                         entry = iter.GetEntry();
-                        entry.GetNamedAttribute((string)aname, ref tmp);
+                        entry.GetNamedAttribute("value", ref tmp);
                         ids.Append((string)tmp);
                     }
                 }
@@ -507,7 +505,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             IAttributeCollection attrs = Attributes;
             if (attrs != null)
             {
-                AttributeCursor iter = (AttributeCursor)attrs.CreateAttributeCursor((IASMNNodeContainer)this);
+                AttributeCursor iter = (AttributeCursor)attrs.CreateAttributeCursor(this);
                 IASMNAttribute attribute;
                 if (iter.SeekByKey(SeekOrigin.SeekBegin, "id"))
                 {
@@ -621,7 +619,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 }
                 context = this.entry.GetContext();
                 cursor = context.CreateCursor(InclIds.NOIDS);
-                if (cursor.SeekByEntry(SeekOrigin.SeekBegin, (Entry)entry))
+                if (cursor.SeekByEntry(SeekOrigin.SeekBegin, entry))
                 {
                     result = cursor.GetEntry();
                     if (result != null)
@@ -694,13 +692,12 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
         {
             get
             {
-                FIIterator result;
-                result = new FIIteratorBase();
-                ((FIIteratorBase)result).entry = entry;
-                ((FIIteratorBase)result).variableSet = variableSet.Copy();
-                ((FIIteratorBase)result).stack = stack.Copy();
-                ((FIIteratorBase)result).allowRecursion = allowRecursion;
-                result.InitializeContainer((IASMNNodeContainer)this);
+                FIIteratorBase result = new FIIteratorBase();
+                result.entry = entry;
+                result.variableSet = variableSet.Copy();
+                result.stack = stack.Copy();
+                result.allowRecursion = allowRecursion;
+                result.InitializeContainer(this);
                 return result;
             }
         }
@@ -759,7 +756,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
         /// </remarks>
         public override bool MoveToChild(string name)
         {
-            FIParser parser = (FIParser)name;
+            FIParser parser = name;
             FIAttribute tmp = new FIAttribute();
             FIPathBase path = (FIPathBase)parser.CreatePath(tmp);
             if (!tmp.IsNull)
@@ -1190,7 +1187,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 
             lock (entry)
             {
-                entry.PushContainer((IASMNNodeContainer)this);
+                entry.PushContainer(this);
                 entry.GetNamedAttribute((string)attrname, ref attr);
                 entry.PopContainer();
             }
@@ -1207,13 +1204,13 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
         {
             if (entry == null)
             {
-                err = (FIError)"Empty iterator";
+                err = "Empty iterator";
                 return err;
             }
 
             lock (entry)
             {
-                entry.PushContainer((IASMNNodeContainer)this);
+                entry.PushContainer(this);
                 entry.SetNamedAttribute((string)attrname, attr, ref err);
                 entry.PopContainer();
             }
@@ -1381,7 +1378,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             this.Unit = unit.String;
             if (unit.String != currentUOM)
             {
-                error = (FIError)"Not supported by application node";
+                error = "Not supported by application node";
             }
             return error;
         }
@@ -1421,7 +1418,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 return error;
             }
 
-            entry.PushContainer((IASMNNodeContainer)this);
+            entry.PushContainer(this);
             entry.SetValueAttribute(attrval, ref error);
             entry.PopContainer();
 
@@ -1445,7 +1442,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                 return error;
             }
 
-            entry.PushContainer((IASMNNodeContainer)this);
+            entry.PushContainer(this);
             entry.SetValueAndUnitsAttributes(attrval, attrunit, ref error);
             entry.PopContainer();
 
@@ -1500,8 +1497,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
         /// <returns>An FICollection element</returns>
         public override IASMNCollection CreateCollection()
         {
-            FICollectionBase r = new FICollectionBase();
-            return (IASMNCollection)r;
+            return new FICollectionBase();
         }
 
         /// <summary>Create a collection element from the iterator</summary>
@@ -1513,7 +1509,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
         {
             FICollectionBase c = new FICollectionBase();
             c.Iterator.InsertElement(this, eInsertLocation.BEFORE);
-            return (IASMNCollection)c;
+            return c;
         }
 
         /// <summary>Create a collection from all of the entry's children</summary>

@@ -133,7 +133,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 
         public override FIError SetNamedAttribute(FIAttribute attrname, FIAttribute attrval, ref FIError error)
         {
-            ((FIAttribute)error).SetNull();
+            error.SetNull();
 
             if (Validate())
             {
@@ -184,7 +184,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 
         public override FIError SetDisplayUnit(FIAttribute unit, FIError error)
         {
-            ((FIAttribute)error).SetNull();
+            error.SetNull();
 
             if (Validate())
             {
@@ -206,7 +206,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 
         public override FIError SetApplicationUnit(FIAttribute unit, FIError error)
         {
-            ((FIAttribute)error).SetNull();
+            error.SetNull();
             if (Validate())
             {
                 iterator.SetApplicationUnit(unit, ref error);
@@ -216,7 +216,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 
         public override FIError SetValueAttribute(FIAttribute attrval, ref FIError error)
         {
-            ((FIAttribute)error).SetNull();
+            error.SetNull();
             if (Validate())
             {
                 iterator.SetValueAttribute(attrval, ref error);
@@ -226,7 +226,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 
         public override FIError SetValueAndUnitsAttributes(FIAttribute attrval, FIAttribute attrunit, ref FIError error)
         {
-            ((FIAttribute)error).SetNull();
+            error.SetNull();
             if (Validate())
             {
                 iterator.SetValueAndUnitsAttributes(attrval, attrunit, ref error);
@@ -266,7 +266,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
             {
                 if (Validate())
                 {
-                    return (IASMNAttrCursor)iterator.Attributes.CreateAttributeCursor(this);
+                    return iterator.Attributes.CreateAttributeCursor(this);
                 }
                 else
                     return null;
@@ -289,7 +289,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
                     incl = FIAttribute.CreateArray(includes.Length);
                     for (int i = 0; i < includes.Length; ++i)
                     {
-                        incl[i] = (FIAttribute)includes[i];
+                        incl[i] = includes[i];
                     }
                 }
                 iterator.GetXML(ref attr, what, incl);
