@@ -462,10 +462,10 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
 		{
 			get
 			{
-				FICollectionBase temp = new FICollectionBase();
-				FICollectionIteratorBase iter = new FICollectionIteratorBase(temp);
+				FICollectionBase copy = new FICollectionBase();
+				FICollectionIteratorBase iter = new FICollectionIteratorBase(copy);
 				iter.InsertCollection( this, eInsertLocation.BEFORE );
-				return temp;
+				return copy;
 			}
 		}
 

@@ -57,7 +57,7 @@ namespace Belnelia.ZALDETIA.FastIterator.Base
         }
 
         /***
-         *  Implement IASCOLEReference interface
+         *  Implement the FIReference members
          ***/
         public override FIReference Clone()
         {
